@@ -13,7 +13,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Newtonsoft.Json;
-using Gecko;
 using System.Text.RegularExpressions;
 
 namespace LikeMe
