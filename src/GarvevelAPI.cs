@@ -18,7 +18,7 @@ namespace LikeMe
             {
                 try
                 {
-                    string url = "http://tasks.example/api.php?method=" + method + "&" + parameters;
+                    string url = Properties.Settings.Default.apiUrl + "?method=" + method + "&" + parameters;
                     var http = (HttpWebRequest)WebRequest.Create(url);
                     Console.WriteLine(url);
                     var httpResponse = (HttpWebResponse)http.GetResponse();
@@ -47,7 +47,7 @@ namespace LikeMe
                 {
                     byte[] post_data = System.Text.Encoding.UTF8.GetBytes("method=" + method + "&" + parameters);
 
-                    var http = (HttpWebRequest)WebRequest.Create("http://tasks.example/api.php");
+                    var http = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default.apiUrl);
 
                     http.Method = "POST";
                     http.ContentType = "application/x-www-form-urlencoded";
@@ -56,7 +56,7 @@ namespace LikeMe
                     http.GetRequestStream().Write(post_data, 0, post_data.Length);
 
                     string str2 = System.Text.Encoding.UTF8.GetString(post_data);
-                    Console.WriteLine("http://tasks.example/api.php?" + str2);
+                    Console.WriteLine(Properties.Settings.Default.apiUrl + "?" + str2);
 
                     var httpResponse = (HttpWebResponse)http.GetResponse();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.UTF8))

@@ -28,7 +28,7 @@ namespace LikeMe
         private XDocument ExecuteCommand(NameValueCollection qs)
         {
             XDocument doc_ = new XDocument();
-            string uri = string.Format("https://api.vk.com/method/{0}.xml", method); //api.vk.com/method/METHOD_NAME?PARAMETERS&access_token=ACCESS_TOKEN
+            string uri = string.Format("{0}{1}.xml", Properties.Settings.Default.vkApiUrl, method); //api.vk.com/method/METHOD_NAME?PARAMETERS&access_token=ACCESS_TOKEN
             string parameters = string.Join("&", qs.AllKeys.Select(item => item + "=" + qs[item]));
             L.LW(uri);
             string resp = Net.Resp_POST(uri, parameters);
@@ -53,7 +53,7 @@ namespace LikeMe
         private async Task<XDocument> ExecuteCommandAsync(NameValueCollection qs)
         {
             XDocument doc_ = new XDocument();
-            string uri = string.Format("https://api.vk.com/method/{0}.xml", method); //api.vk.com/method/METHOD_NAME?PARAMETERS&access_token=ACCESS_TOKEN
+            string uri = string.Format("{0}{1}.xml", Properties.Settings.Default.vkApiUrl, method); //api.vk.com/method/METHOD_NAME?PARAMETERS&access_token=ACCESS_TOKEN
             string parameters = string.Join("&", qs.AllKeys.Select(item => item + "=" + qs[item]));
             L.LW(uri);
             Task<string> resp_ = Task.Run(()=>Net.Resp_POST(uri, parameters)) ;

@@ -34,5 +34,23 @@ namespace LikeMe.Properties {
                 this["sessionCollection"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://tasks.example/api.php")]
+        public string apiUrl {
+            get {
+                return ((string)(this["apiUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.vk.com/method/")]
+        public string vkApiUrl {
+            get {
+                return ((string)(this["vkApiUrl"]));
+            }
+        }
     }
 }
