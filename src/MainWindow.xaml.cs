@@ -103,7 +103,7 @@ namespace LikeMe
 
         private void buttonMyTasks_Click(object sender, RoutedEventArgs e)
         {
-            new MyTasks(uid) { Owner = this, Title = "Активные заказы" }.ShowDialog();
+            new MyTasks(uid) { Owner = this }.ShowDialog();
             ShowBalance();
         }
 
