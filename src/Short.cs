@@ -15,7 +15,7 @@ namespace LikeMe
             Encoding inputEncoding = Encoding.Unicode;
             byte[] _bytes = inputEncoding.GetBytes(str);
             Encoding _out = Encoding.UTF8;
-            string convString = _out.GetString(_bytes);
+            string convString = _out.GetString(Encoding.Convert(inputEncoding, _out, _bytes));
             return convString;
         }
     }

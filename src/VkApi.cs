@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
+using System.Web;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
@@ -29,7 +30,7 @@ namespace LikeMe
         {
             XDocument doc_ = new XDocument();
             string uri = string.Format("{0}{1}.xml", Properties.Settings.Default.vkApiUrl, method); //api.vk.com/method/METHOD_NAME?PARAMETERS&access_token=ACCESS_TOKEN
-            string parameters = string.Join("&", qs.AllKeys.Select(item => item + "=" + qs[item]));
+            string parameters = string.Join("&", qs.AllKeys.Select(item => item + "=" + HttpUtility.UrlEncode(qs[item])));
             L.LW(uri);
             string resp = Net.Resp_POST(uri, parameters);
             try
@@ -54,7 +55,7 @@ namespace LikeMe
         {
             XDocument doc_ = new XDocument();
             string uri = string.Format("{0}{1}.xml", Properties.Settings.Default.vkApiUrl, method); //api.vk.com/method/METHOD_NAME?PARAMETERS&access_token=ACCESS_TOKEN
-            string parameters = string.Join("&", qs.AllKeys.Select(item => item + "=" + qs[item]));
+            string parameters = string.Join("&", qs.AllKeys.Select(item => item + "=" + HttpUtility.UrlEncode(qs[item])));
             L.LW(uri);
             Task<string> resp_ = Task.Run(()=>Net.Resp_POST(uri, parameters)) ;
             string resp = await resp_;

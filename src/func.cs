@@ -110,9 +110,9 @@ namespace LikeMe
         public static StringCollection GetPostIDs(string str)
         {
             StringCollection result = new StringCollection();
-            // At least one minus sign must follow "wall", so wall-12_345 yields "-12_345"; every
+            // An optional minus sign may follow "wall", so wall-12_345 yields "-12_345"; every
             // such occurrence is added in the order it appears.
-            Regex regex = new Regex(@"wall(?<id>[-]+[0-9]*_[0-9]+)", RegexOptions.Multiline | RegexOptions.Singleline);
+            Regex regex = new Regex(@"wall(?<id>[-]?[0-9]*_[0-9]+)", RegexOptions.Multiline | RegexOptions.Singleline);
 
             if (regex.IsMatch(str))
             {

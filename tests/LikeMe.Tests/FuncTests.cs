@@ -15,9 +15,15 @@ namespace LikeMe.Tests
         }
 
         [Fact]
-        public void GetPostIDsTakesEveryWallIdWithMinus()
+        public void GetPostIDsTakesEveryWallId()
         {
-            Assert.Equal(new[] { "-12_345", "-1_2" }, Func.GetPostIDs("https://vk.com/wall-12_345 https://vk.com/wall5_6 https://vk.com/wall-1_2").Cast<string>());
+            Assert.Equal(new[] { "-12_345", "5_6", "-1_2" }, Func.GetPostIDs("https://vk.com/wall-12_345 https://vk.com/wall5_6 https://vk.com/wall-1_2").Cast<string>());
+        }
+
+        [Fact]
+        public void EncKeepsText()
+        {
+            Assert.Equal("photo фото", Short.Enc("photo фото"));
         }
 
         [Fact]
