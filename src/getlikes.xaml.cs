@@ -46,7 +46,7 @@ namespace LikeMe
                 // in the pasted text.
                 if (url.Contains("https://vk.com/") || url.Contains("http://vk.com/"))
                 {
-                    Regex photo = new Regex("photo(?<owner_id>-?[0-9]*)_(?<item_id>[0-9]*)", ((RegexOptions.Multiline | RegexOptions.Singleline)));
+                    Regex photo = new Regex("photo(?<owner_id>-?[0-9]*)_(?<item_id>[0-9]*)", RegexOptions.Multiline | RegexOptions.Singleline);
                     if (photo.IsMatch(url))
                     {
                         // The loop body returns on its first pass, so only the first match in the
@@ -57,8 +57,7 @@ namespace LikeMe
                             string item_id = item.Groups["item_id"].Value;
                             // Only the parsed ids are filled in here, and both are kept as
                             // strings. The other three arguments are null.
-                            VKObject vko = new VKObject(null, owner_id, item_id, null, null);
-                            return vko;
+                            return new VKObject(null, owner_id, item_id, null, null);
                         }
                     }
                     return null;
@@ -74,15 +73,14 @@ namespace LikeMe
                     string url = textBoxPostUrl.Text;
                     if (url.Contains("https://vk.com/") || url.Contains("http://vk.com/"))
                     {
-                        Regex photo = new Regex("wall(?<owner_id>-?[0-9]*)_(?<item_id>[0-9]*)", ((RegexOptions.Multiline | RegexOptions.Singleline)));
-                        if (photo.IsMatch(url))
+                        Regex post = new Regex("wall(?<owner_id>-?[0-9]*)_(?<item_id>[0-9]*)", RegexOptions.Multiline | RegexOptions.Singleline);
+                        if (post.IsMatch(url))
                         {
-                            foreach (Match item in photo.Matches(url))
+                            foreach (Match item in post.Matches(url))
                             {
                                 string owner_id = item.Groups["owner_id"].Value;
                                 string item_id = item.Groups["item_id"].Value;
-                                VKObject vko = new VKObject(null, owner_id, item_id, null, null);
-                                return vko;
+                                return new VKObject(null, owner_id, item_id, null, null);
                             }
                         }
                         return null;
@@ -100,15 +98,14 @@ namespace LikeMe
                         {
                             // Same parsing again, keyed on "video" and read from the video tab's
                             // box.
-                            Regex photo = new Regex("video(?<owner_id>-?[0-9]*)_(?<item_id>[0-9]*)", ((RegexOptions.Multiline | RegexOptions.Singleline)));
-                            if (photo.IsMatch(url))
+                            Regex video = new Regex("video(?<owner_id>-?[0-9]*)_(?<item_id>[0-9]*)", RegexOptions.Multiline | RegexOptions.Singleline);
+                            if (video.IsMatch(url))
                             {
-                                foreach (Match item in photo.Matches(url))
+                                foreach (Match item in video.Matches(url))
                                 {
                                     string owner_id = item.Groups["owner_id"].Value;
                                     string item_id = item.Groups["item_id"].Value;
-                                    VKObject vko = new VKObject(null, owner_id, item_id, null, null);
-                                    return vko;
+                                    return new VKObject(null, owner_id, item_id, null, null);
                                 }
                             }
                             return null;
@@ -165,8 +162,8 @@ namespace LikeMe
 		/// </summary>
 		private async void buttonPost_Click(object sender, RoutedEventArgs e)
         {
-            VKObject photo;
-            if ((photo = GetVKObject("post")) == null)
+            VKObject post;
+            if ((post = GetVKObject("post")) == null)
             {
                 await DialogManager.ShowMessageAsync(this, "Неправильная ссылка на запись", "Для получения правильной ссылки на запись следуйте инструкциям в окне ввода ссылки.");
             }
@@ -174,7 +171,7 @@ namespace LikeMe
             {
                 // The order kind "post" has to match the kind passed to GetVKObject above, so the
                 // parsed ids agree with the type named in the order.
-                bool status = GarvevelAPI.SetTask("likes", "post", textBoxPostUrl.Text, (int)quantityForPost.Value.Value, photo, uid);
+                bool status = GarvevelAPI.SetTask("likes", "post", textBoxPostUrl.Text, (int)quantityForPost.Value.Value, post, uid);
                 if (status)
                 {
                     String message = "Ваша заявка на получение лайков успешно обработана.\n" +
