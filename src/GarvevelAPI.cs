@@ -55,8 +55,7 @@ namespace LikeMe
 
                     http.GetRequestStream().Write(post_data, 0, post_data.Length);
 
-                    string str2 = System.Text.Encoding.UTF8.GetString(post_data);
-                    Console.WriteLine(Properties.Settings.Default.apiUrl + "?" + str2);
+                    Console.WriteLine(Properties.Settings.Default.apiUrl + "?" + System.Text.Encoding.UTF8.GetString(post_data));
 
                     var httpResponse = (HttpWebResponse)http.GetResponse();
                     using (var streamReader = new StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.UTF8))
@@ -111,9 +110,9 @@ namespace LikeMe
 
                 if (joRes["tasks"] != null)
                 {
-                    foreach (JToken f in ((JToken)joRes["tasks"]))
+                    foreach (JToken task in joRes["tasks"])
                     {
-                        result.Add(new UserTask(f["id"].ToString() ,f["type"].ToString(), f["type2"].ToString(), f["url"].ToString(), null, null, null,null));
+                        result.Add(new UserTask(task["id"].ToString() ,task["type"].ToString(), task["type2"].ToString(), task["url"].ToString(), null, null, null,null));
                     }
                     return result;//OK
                 }
@@ -207,7 +206,7 @@ namespace LikeMe
 
                 if (joRes["actions"] != null)
                 {
-                    foreach (JToken act in ((JToken)joRes["actions"]))
+                    foreach (JToken act in joRes["actions"])
                     {
                         Console.WriteLine(act);
                         result.Add(new UserAction(act["id"].ToString(), act["timestamp"].ToString(), act["executor"].ToString(), act["state"].ToString(), act["uid"].ToString()));
@@ -309,9 +308,9 @@ namespace LikeMe
 
                 if (joRes["tasks"] != null)
                 {
-                    foreach (JToken f in ((JToken)joRes["tasks"]))
+                    foreach (JToken task in joRes["tasks"])
                     {
-                        result.Add(new UserTask(f["id"].ToString(), f["type"].ToString(), f["type2"].ToString(), f["url"].ToString(), f["quant"].ToString(), f["state"].ToString(), f["timestamp"].ToString(), f["executed"].ToString()));
+                        result.Add(new UserTask(task["id"].ToString(), task["type"].ToString(), task["type2"].ToString(), task["url"].ToString(), task["quant"].ToString(), task["state"].ToString(), task["timestamp"].ToString(), task["executed"].ToString()));
                     }
                     return result;//OK
                 }
