@@ -15,8 +15,7 @@ namespace LikeMe
             Encoding inputEncoding = Encoding.Unicode;
             byte[] _bytes = inputEncoding.GetBytes(str);
             Encoding _out = Encoding.UTF8;
-            string convString = _out.GetString(Encoding.Convert(inputEncoding, _out, _bytes));
-            return convString;
+            return _out.GetString(Encoding.Convert(inputEncoding, _out, _bytes));
         }
     }
 }

@@ -8,18 +8,14 @@ namespace LikeMe
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             Console.WriteLine(value);
-            String cur_str = "";
             switch (value.ToString())
             {
                 case "0":
-                    cur_str = "выполняется";
-                    return cur_str;
+                    return "выполняется";
                 case "1":
-                    cur_str = "выполнено";
-                    return cur_str;
+                    return "выполнено";
                 case "2":
-                    cur_str = "в очереди";
-                    return cur_str;
+                    return "в очереди";
             }
             return "неопределено";
         }

@@ -50,7 +50,7 @@ namespace LikeMe
                 foreach (var temp in strings)
                 {
                     var trim = temp.Trim(new char[] { '\n', '\r' });
-                    if (trim != null && trim != "" && trim != string.Empty)
+                    if (trim != "")
                     {
                         count++;
                     }
@@ -101,11 +101,9 @@ namespace LikeMe
         /// </summary>
         public static string GetImg(string name)
         {
-            string iName = name;
             string currentPath = System.Windows.Forms.Application.StartupPath;
             string root = System.IO.Path.Combine(currentPath, @"sys_img");
-            string final = System.IO.Path.Combine(root, name);
-            return final;
+            return System.IO.Path.Combine(root, name);
         }
         public static StringCollection GetPostIDs(string str)
         {
