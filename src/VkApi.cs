@@ -37,8 +37,7 @@ namespace LikeMe
             {
                 if (resp == null)
                 {
-                    XElement temp = new XElement("error", new XElement("error_code", "701"), new XElement("error_msg", "ВК не ответил, проверьте интернет соединение."));
-                    doc_.Add(temp);
+                    doc_.Add(new XElement("error", new XElement("error_code", "701"), new XElement("error_msg", "ВК не ответил, проверьте интернет соединение.")));
                 }
                 else
                     doc_ = XDocument.Parse(resp);
@@ -46,8 +45,7 @@ namespace LikeMe
             catch (XmlException ex)
             {
                 L.LW(ex);
-                XElement temp = new XElement("error", new XElement("error_code", "700"), new XElement("error_msg", "Не удалось спарсить ответ сервера."));
-                doc_.Add(temp);
+                doc_.Add(new XElement("error", new XElement("error_code", "700"), new XElement("error_msg", "Не удалось спарсить ответ сервера.")));
             }
             return doc_;
         }
@@ -57,8 +55,7 @@ namespace LikeMe
             string uri = string.Format("{0}{1}.xml", Properties.Settings.Default.vkApiUrl, method); //api.vk.com/method/METHOD_NAME?PARAMETERS&access_token=ACCESS_TOKEN
             string parameters = string.Join("&", qs.AllKeys.Select(item => item + "=" + HttpUtility.UrlEncode(qs[item])));
             L.LW(uri);
-            Task<string> resp_ = Task.Run(()=>Net.Resp_POST(uri, parameters)) ;
-            string resp = await resp_;
+            string resp = await Task.Run(()=>Net.Resp_POST(uri, parameters));
             doc_ = XDocument.Parse(resp);
             return doc_;
         }
